@@ -4,7 +4,7 @@ namespace Solvorio.Resource
 {
   public class GetResourceEventArgs : EventArgs
   {
-    public GetResourceEventArgs(EResourceType type, string name, bool handled)
+    public GetResourceEventArgs(EResourceType type, string name, bool handled = false)
     {
       Name = name;
       Type = type;

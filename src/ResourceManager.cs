@@ -213,8 +213,8 @@ namespace Solvorio.Resource
         public string GetStringKey(string str)
         {
             if (rs == null || str == null) return null;
-            // If the table maps str to different text, str is taken to be a key itself.
-            if (CorrectSourceString(rs.GetString(str)) != CorrectSourceString(str))
+            // If the table holds str as a key mapped to different text, str is taken to be a key itself.
+            if (rs.GetString(str) is string v && CorrectSourceString(v) != CorrectSourceString(str))
                 return CorrectSourceString(str);
             // Reverse lookup scans the whole table and returns the first key whose value matches
             // after trimming.

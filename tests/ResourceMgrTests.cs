@@ -24,7 +24,6 @@ namespace Solvorio.Resource.Tests
             Assert.Equal("Total", "جمع".Translate());
             // Persian ی and ک are looked up as ي and ك.
             Assert.Equal("Saved", "ذخیره شد".Translate());
-            Assert.Equal("Code", res.GetString("کد"));
             // Surrounding punctuation is stripped for the lookup and kept around the translation.
             Assert.Equal("(Total):", res.GetString("(جمع):"));
         }

@@ -89,7 +89,7 @@ namespace Solvorio.Resource
         public string GetString(string src, params object[] args)
         {
             if (src == null || src.Trim().Equals("")) return src;
-            string ret = "";
+            string ret = "", given = src;
             if (_memoryDic.TryGetValue(CorrectSourceString(src), out string mem))
             {
                 // A registered empty translation leaves ret empty, so the source text is returned
@@ -185,7 +185,7 @@ namespace Solvorio.Resource
                 }
             }
             // Every failed path ends here, so the caller always gets at least the source text.
-            if (string.IsNullOrEmpty(ret)) ret = src;
+            if (string.IsNullOrEmpty(ret)) ret = given;
 
             if (args?.Length > 0)
             {

@@ -40,6 +40,8 @@ namespace Solvorio.Resource.Tests
         public void CultureTable_UnknownTextOrCultureWithNoTableComesBackAsGiven()
         {
             Assert.Equal("متن ناشناخته", res.GetString("متن ناشناخته"));
+            // The ی/ک lookup does not change the text given back.
+            Assert.Equal("یک متن", res.GetString("یک متن"));
             res.SetCulture(new CultureInfo("de"));
             Assert.Equal("جمع", res.GetString("جمع"));
         }

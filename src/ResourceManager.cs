@@ -45,7 +45,7 @@ namespace Solvorio.Resource
         #region CorrectSourceString
         public static Func<string, string> CorrectPersianLetter = null;
 
-        private static readonly Regex _PlaceHolderSpliterRegEcp = new Regex(@"(^|})([^{]+)");
+        private static readonly Regex _PlaceHolderSplitterRegExp = new Regex(@"(^|})([^{]+)");
         /// <summary>
         /// The word matches only as a whole word bounded by spaces or the string ends. $1 and $3
         /// put those boundaries back.
@@ -151,7 +151,7 @@ namespace Solvorio.Resource
                             // Each match is a literal run before the first '{' or after a '}'.
                             // "Saved {0} files" yields "Saved " and " files", and each run is
                             // looked up on its own.
-                            foreach (Match m in _PlaceHolderSpliterRegEcp.Matches(s))
+                            foreach (Match m in _PlaceHolderSplitterRegExp.Matches(s))
                             {
                                 string x = m.Groups[2].Value;
                                 string y = rs.GetString(x);
@@ -288,25 +288,25 @@ namespace Solvorio.Resource
                 var appConfigPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App.Config");
                 if (File.Exists(appConfigPath))
                 {
-                    var x = new XmlDocument();
-                    x.Load(appConfigPath);
+                    var doc = new XmlDocument();
+                    doc.Load(appConfigPath);
 
                     // Only the first Application element is updated. The file is saved only when
                     // the logo actually changes.
-                    XmlNodeList elemList = x.GetElementsByTagName("Application");
+                    XmlNodeList elemList = doc.GetElementsByTagName("Application");
                     if (elemList.Count > 0)
                     {
                         if (elemList[0].Attributes["logo"] == null)
                         {
-                            XmlAttribute attr = x.CreateAttribute("logo");
+                            XmlAttribute attr = doc.CreateAttribute("logo");
                             attr.Value = name;
                             elemList[0].Attributes.Append(attr);
-                            x.Save(appConfigPath);
+                            doc.Save(appConfigPath);
                         }
                         else if (elemList[0].Attributes["logo"].Value != name)
                         {
                             elemList[0].Attributes["logo"].Value = name;
-                            x.Save(appConfigPath);
+                            doc.Save(appConfigPath);
                         }
                     }
                 }
